@@ -10,8 +10,6 @@ using EntityStates.LunarGolem;
 using EntityStates;
 using UnityEngine.Networking;
 using EntityStates.GlobalSkills.LunarNeedle;
-using RoR2.Items;
-using RoR2.Mecanim;
 using BepInEx.Configuration;
 
 namespace LunarChimera

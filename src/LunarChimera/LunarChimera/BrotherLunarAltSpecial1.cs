@@ -6,7 +6,6 @@ using R2API;
 using RoR2;
 using RoR2.Projectile;
 using UnityEngine;
-using RoR2.Orbs;
 using EntityStates.BrotherMonster;
 
 namespace LunarChimera
