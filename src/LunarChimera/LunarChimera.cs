@@ -397,6 +397,7 @@ namespace LunarChimera
 			LoadoutAPI.AddSkillDef(lunarSecondary);
 			LoadoutAPI.AddSkillDef(lunarUtility);
 			LoadoutAPI.AddSkillDef(lunarSpecial);
+			LoadoutAPI.AddSkillDef(lunarSpecialAlt);
 
 			SkillFamily PrimaryFamily = skillLocator.primary.skillFamily;
 			SkillFamily SecondaryFamily = skillLocator.secondary.skillFamily;
@@ -434,6 +435,13 @@ namespace LunarChimera
 				skillDef = lunarPrimarySprint,
 				unlockableName = "",
 				viewableNode = new ViewablesCatalog.Node(lunarPrimarySprint.skillNameToken, false)
+			};
+			Array.Resize(ref SpecialFamily.variants, SpecialFamily.variants.Length + 1);
+			SpecialFamily.variants[SpecialFamily.variants.Length - 1] = new SkillFamily.Variant
+			{
+				skillDef = lunarSpecial,
+				unlockableName = "",
+				viewableNode = new ViewablesCatalog.Node(lunarSpecial.skillNameToken, false)
 			};
 			#endregion
 		}
