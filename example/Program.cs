@@ -59,10 +59,7 @@ player.GetComponent<InputBankTest>().skill1.down = !release;
 player.GetComponent<InputBankTest>().moveVector = move;
 if (enemy.HasValue)
 {
-    GameObject monster = new GameObject("Monster");
-    monster.AddComponent<HurtBox>().teamIndex = TeamIndex.Monster;
-    monster.transform.localPosition = enemy.Value;
-    World.objects.Add(monster);
+    World.SpawnEnemy(enemy.Value);
 }
 Console.WriteLine($"{skillDef.skillNameToken} ({slot} {variant}){(sprint ? ", sprinting" : "")}{(release ? ", released" : "")}");
 float seconds = World.RunSkill(player, skillDef, 15f);

@@ -39,6 +39,15 @@ namespace RoR2
             return body;
         }
 
+        // A monster's HurtBox at the position, for searches to find.
+        public static void SpawnEnemy(Vector3 position)
+        {
+            GameObject monster = new GameObject("Monster");
+            monster.AddComponent<HurtBox>().teamIndex = TeamIndex.Monster;
+            monster.transform.localPosition = position;
+            objects.Add(monster);
+        }
+
         // One fixed step: the state machines, then the motors (root motion, velocity, gravity, the ground at y = 0),
         // then one frame's Update.
         public static void FixedStep()

@@ -44,13 +44,5 @@ namespace LunarChimera.Tests
         {
             return World.shots.Where(fired => fired.shot is T).Select(fired => (fired.time, (T)fired.shot)).ToList();
         }
-
-        public static void AddEnemy(Vector3 position)
-        {
-            GameObject monster = new GameObject("Monster");
-            monster.AddComponent<HurtBox>().teamIndex = TeamIndex.Monster;
-            monster.transform.localPosition = position;
-            World.objects.Add(monster);
-        }
     }
 }

@@ -60,7 +60,7 @@ namespace LunarChimera.Tests
         {
             SurvivorDef survivor = Game.Load();
             World.Clear();
-            Game.AddEnemy(new Vector3(x, y, z));
+            World.SpawnEnemy(new Vector3(x, y, z));
             GameObject body = World.SpawnBody(survivor.bodyPrefab, Vector3.zero);
             World.RunSkill(body, survivor.bodyPrefab.GetComponent<SkillLocator>().primary.skillFamily.variants[0].skillDef, 15f);
             var shards = Game.Shots<FireProjectileInfo>();
