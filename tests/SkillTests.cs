@@ -58,11 +58,11 @@ namespace LunarChimera.Tests
         [InlineData(0f, 5.5f, 160f, false)]
         public void ShardsTargetAnEnemyWithin150MetresAnd15DegreesAndElseFlyStraight(float x, float y, float z, bool targeted)
         {
-            SurvivorDef survivor = Game.Load();
-            World.Clear();
-            World.SpawnEnemy(new Vector3(x, y, z));
-            GameObject body = World.SpawnBody(survivor.bodyPrefab, Vector3.zero);
-            World.RunSkill(body, survivor.bodyPrefab.GetComponent<SkillLocator>().primary.skillFamily.variants[0].skillDef, 15f);
+            GameObject body = Game.Play(Game.Load(), skills => skills.primary, 0, released =>
+            {
+                released.GetComponent<InputBankTest>().skill1.down = false;
+                World.SpawnEnemy(new Vector3(x, y, z));
+            });
             var shards = Game.Shots<FireProjectileInfo>();
             Assert.Equal(12, shards.Count);
             Vector3 toEnemy = new Vector3(x, y, z) - body.GetComponent<CharacterBody>().aimOrigin;
