@@ -90,7 +90,7 @@ namespace BepInEx.Configuration
                     }
                 }
             }
-            if (saveOnInit)
+            else if (saveOnInit)
             {
                 this.Save();
             }
@@ -100,7 +100,18 @@ namespace BepInEx.Configuration
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            T value = this.fileValues.TryGetValue(section + "\n" + key, out string text) ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture) : defaultValue;
+            T value = defaultValue;
+            if (this.fileValues.TryGetValue(section + "\n" + key, out string text))
+            {
+                try
+                {
+                    value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+                }
+                catch (Exception exception) when (exception is FormatException || exception is OverflowException)
+                {
+                    Console.WriteLine("[Warning: BepInEx] Setting \"{0}\" has the value \"{1}\", which is not a {2}; its default {3} is used.", key, text, typeof(T).Name, defaultValue);
+                }
+            }
             this.boundEntries.Add(new KeyValuePair<string, string>(section, string.Format(CultureInfo.InvariantCulture, "## {0}\n# Default value: {1}\n{2} = {3}\n", description, defaultValue, key, value)));
             this.Save();
             return new ConfigEntry<T>(value);

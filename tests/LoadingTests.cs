@@ -72,11 +72,12 @@ namespace LunarChimera.Tests
             Assert.Contains("## Default value is 1. 0.5 would be half damage, 2 would be double damage.\n", written);
             Assert.Contains("## 0=None, 1=Cripple, 2=Tar, 3=Reaver Nullify, 4=Rex Weaken, 5=Shock, 6=Expose, -1=Default\n", written);
 
-            SurvivorDef survivor = Game.Load(written.Replace("Heavy Attack Damage Scale = 1", "Heavy Attack Damage Scale = 2").Replace("Special Attack Debuff Type = -1", "Special Attack Debuff Type = 3"));
+            SurvivorDef survivor = Game.Load(written.Replace("Heavy Attack Damage Scale = 1", "Heavy Attack Damage Scale = 2").Replace("Light Attack Damage Scale = 1", "Light Attack Damage Scale = abc").Replace("Special Attack Debuff Type = -1", "Special Attack Debuff Type = 3"));
             Assert.Equal(2f, LunarChimera.configPrimaryHDamage.Value);
             Assert.Equal(3, LunarChimera.configSpecialDebuff.Value);
             Assert.Equal(1f, LunarChimera.configPrimaryLDamage.Value);
             Assert.Contains("Heavy Attack Damage Scale = 2", File.ReadAllText(Game.ConfigPath));
+            Assert.Contains("Light Attack Damage Scale = 1", File.ReadAllText(Game.ConfigPath));
             Game.Play(survivor, skills => skills.primary, 0);
             Assert.All(Game.Shots<FireProjectileInfo>(), rocket => Assert.Equal(60f, rocket.shot.damage, 3));
         }
