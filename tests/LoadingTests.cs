@@ -76,8 +76,9 @@ namespace LunarChimera.Tests
             Assert.Equal(2f, LunarChimera.configPrimaryHDamage.Value);
             Assert.Equal(3, LunarChimera.configSpecialDebuff.Value);
             Assert.Equal(1f, LunarChimera.configPrimaryLDamage.Value);
-            Assert.Contains("Heavy Attack Damage Scale = 2", File.ReadAllText(Game.ConfigPath));
-            Assert.Contains("Light Attack Damage Scale = 1", File.ReadAllText(Game.ConfigPath));
+            string rewritten = File.ReadAllText(Game.ConfigPath);
+            Assert.Contains("Heavy Attack Damage Scale = 2", rewritten);
+            Assert.Contains("Light Attack Damage Scale = 1", rewritten);
             Game.Play(survivor, skills => skills.primary, 0);
             Assert.All(Game.Shots<FireProjectileInfo>(), rocket => Assert.Equal(60f, rocket.shot.damage, 3));
         }
