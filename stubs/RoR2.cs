@@ -294,7 +294,7 @@ namespace RoR2
         SlowOnHit = 32,
         CrippleOnHit = 64,
         WeakOnHit = 128,
-        PercentIgniteOnHit = 256
+        BleedOnHit = 256
     }
 
     public enum DamageColorIndex

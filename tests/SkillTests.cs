@@ -95,7 +95,7 @@ namespace LunarChimera.Tests
         [InlineData(-1, DamageType.Freeze2s)]
         [InlineData(0, DamageType.Generic)]
         [InlineData(1, DamageType.Freeze2s)]
-        [InlineData(2, DamageType.PercentIgniteOnHit)]
+        [InlineData(2, DamageType.BleedOnHit)]
         [InlineData(3, DamageType.Shock5s)]
         [InlineData(4, DamageType.WeakOnHit)]
         [InlineData(5, DamageType.CrippleOnHit)]

@@ -49,7 +49,7 @@ namespace LunarChimera
             }
             else if (debuffID == 2)
             {
-                debuffType = DamageType.PercentIgniteOnHit; // Bleed
+                debuffType = DamageType.BleedOnHit; // Bleed
             }
             else if (debuffID == 3)
             {

@@ -25,7 +25,7 @@ namespace LunarChimera
             }
             else if (this.debuffID == 2)
             {
-                this.debuffType = DamageType.PercentIgniteOnHit; // Bleed
+                this.debuffType = DamageType.BleedOnHit; // Bleed
             }
             else if (this.debuffID == 3)
             {
