@@ -18,6 +18,14 @@ namespace LunarChimera.Tests
             Assert.All(rockets, rocket => Assert.InRange(rocket.time, 0.8f, 0.82f));
         }
 
+        // A skill fires the prefab that it cloned on its first cast, not a new clone each cast.
+        private static void AssertSamePrefabOnTheNextCast(System.Action cast)
+        {
+            GameObject first = Game.Shots<FireProjectileInfo>().First().shot.projectilePrefab;
+            cast();
+            Assert.Same(first, Game.Shots<FireProjectileInfo>().First().shot.projectilePrefab);
+        }
+
         private static void AssertTwelveShards()
         {
             var shards = Game.Shots<FireProjectileInfo>();
@@ -30,9 +38,11 @@ namespace LunarChimera.Tests
         [Fact]
         public void ChargeHeldFiresFourRocketsFromTheMuzzlesWhenCharged()
         {
-            GameObject body = Game.Play(Game.Load(), skills => skills.primary, 0);
+            SurvivorDef survivor = Game.Load();
+            GameObject body = Game.Play(survivor, skills => skills.primary, 0);
             AssertRocketsFromTheMuzzles(body);
             Assert.InRange(Game.Ended, 2f, 2.02f);
+            AssertSamePrefabOnTheNextCast(() => Game.Play(survivor, skills => skills.primary, 0));
         }
 
         [Fact]
@@ -50,6 +60,7 @@ namespace LunarChimera.Tests
             AssertRocketsFromTheMuzzles(standing);
             Game.Play(survivor, skills => skills.primary, 1, body => body.GetComponent<CharacterBody>().isSprinting = true);
             AssertTwelveShards();
+            AssertSamePrefabOnTheNextCast(() => Game.Play(survivor, skills => skills.primary, 1, body => body.GetComponent<CharacterBody>().isSprinting = true));
         }
 
         [Theory]
@@ -129,7 +140,8 @@ namespace LunarChimera.Tests
         [Fact]
         public void PurifyingRainHoversAndFiresFourOrbsCarryingTheFirePillar()
         {
-            GameObject body = Game.Play(Game.Load(), skills => skills.special, 0);
+            SurvivorDef survivor = Game.Load();
+            GameObject body = Game.Play(survivor, skills => skills.special, 0);
             var orbs = Game.Shots<FireProjectileInfo>();
             Assert.Equal(4, orbs.Count);
             Assert.Equal(4, orbs.Select(orb => orb.time).Distinct().Count());
@@ -140,12 +152,14 @@ namespace LunarChimera.Tests
             Assert.True(body.transform.position.y > 5f);
             Vector3 camera = body.GetComponent<CameraTargetParams>().idealLocalCameraPos;
             Assert.True(camera.y > 0f && camera.z < -8f);
+            AssertSamePrefabOnTheNextCast(() => Game.Play(survivor, skills => skills.special, 0));
         }
 
         [Fact]
         public void CrushLeapsAndOnLandingFiresABlastAndSixteenMoonWaves()
         {
-            Game.Play(Game.Load(), skills => skills.special, 1);
+            SurvivorDef survivor = Game.Load();
+            Game.Play(survivor, skills => skills.special, 1);
             var blast = Game.Shots<BlastAttack>().Single();
             Assert.Equal(12f * 28f, blast.shot.baseDamage, 3);
             Assert.Equal(18f, blast.shot.radius);
@@ -158,6 +172,7 @@ namespace LunarChimera.Tests
             Assert.All(waves, wave => Assert.Equal(blast.time, wave.time));
             Assert.All(waves, wave => Assert.Equal("Prefabs/Custom/MoonWave", wave.shot.projectilePrefab.name));
             Assert.All(waves.Skip(1).Zip(waves, (wave, previous) => Vector3.Angle(previous.shot.rotation * Vector3.forward, wave.shot.rotation * Vector3.forward)), angle => Assert.Equal(22.5f, angle, 2));
+            AssertSamePrefabOnTheNextCast(() => Game.Play(survivor, skills => skills.special, 1));
         }
     }
 }

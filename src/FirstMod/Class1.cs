@@ -37,23 +37,30 @@ namespace LunarChimera
         private GameObject chargeEffectRB;
         private HurtBox target;
 
-        private GameObject myPrefab0;
+        private static GameObject myPrefab0;
 
-        private GameObject myPrefab1;
+        private static GameObject myPrefab1;
+
+        private static GameObject effectPrefab;
+
+        private static GameObject dustEffectPrefab;
 
         public override void OnEnter()
         {
             base.OnEnter();
             this.duration = this.totalDuration / this.attackSpeedStat;
             this.chargeDuration = this.duration * 0.4f;
-            this.myPrefab0 = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
-            this.myPrefab0.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
-            this.myPrefab0.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
-            this.myPrefab0.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
-            this.myPrefab0.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
-            this.myPrefab0.GetComponent<ProjectileSimple>().velocity *= 1.5f;
-            this.myPrefab1 = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
-            this.myPrefab1.GetComponent<ProjectileController>().procCoefficient = 0.5f;
+            if (!myPrefab0)
+            {
+                myPrefab0 = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
+                myPrefab0.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
+                myPrefab0.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
+                myPrefab0.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
+                myPrefab0.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
+                myPrefab0.GetComponent<ProjectileSimple>().velocity *= 1.5f;
+                myPrefab1 = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
+                myPrefab1.GetComponent<ProjectileController>().procCoefficient = 0.5f;
+            }
             GameObject lunarNeedle = FireLunarNeedle.projectilePrefab;
 
             if (this.characterBody.isSprinting)
@@ -120,7 +127,7 @@ namespace LunarChimera
                     fireProjectileInfo.useFuseOverride = false;
                     fireProjectileInfo.useSpeedOverride = false;
                     fireProjectileInfo.target = null;
-                    fireProjectileInfo.projectilePrefab = this.myPrefab0;
+                    fireProjectileInfo.projectilePrefab = myPrefab0;
                     FireProjectileInfo fireProjectileInfo2 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo3 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo4 = fireProjectileInfo;
@@ -145,10 +152,13 @@ namespace LunarChimera
                     EntityState.Destroy(this.chargeEffectLB);
                     EntityState.Destroy(this.chargeEffectRB);
                 }
-                GameObject effectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.effectPrefab, "Prefabs/Custom/minimuzzle", false);
-                GameObject dustEffectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.dustEffectPrefab, "Prefabs/Custom/minidust", false);
-                effectPrefab.transform.localScale = Vector3.one * 0.5f;
-                dustEffectPrefab.transform.localScale = Vector3.one * 0.5f;
+                if (!effectPrefab)
+                {
+                    effectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.effectPrefab, "Prefabs/Custom/minimuzzle", false);
+                    dustEffectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.dustEffectPrefab, "Prefabs/Custom/minidust", false);
+                    effectPrefab.transform.localScale = Vector3.one * 0.5f;
+                    dustEffectPrefab.transform.localScale = Vector3.one * 0.5f;
+                }
                 EffectManager.SimpleMuzzleFlash(effectPrefab, base.gameObject, FireTwinShots.leftMuzzleTop, false);
                 EffectManager.SimpleMuzzleFlash(effectPrefab, base.gameObject, FireTwinShots.rightMuzzleTop, false);
                 EffectManager.SimpleMuzzleFlash(effectPrefab, base.gameObject, FireTwinShots.leftMuzzleBot, false);
@@ -239,7 +249,7 @@ namespace LunarChimera
                         fireProjectileInfo.target = target.gameObject;
                     }
 
-                    fireProjectileInfo.projectilePrefab = this.myPrefab1;
+                    fireProjectileInfo.projectilePrefab = myPrefab1;
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo);
                 }
                 Util.PlaySound(EntityStates.BrotherMonster.Weapon.FireLunarShards.fireSound, base.gameObject);
@@ -299,23 +309,30 @@ namespace LunarChimera
         private GameObject chargeEffectRB;
         private HurtBox target;
 
-        private GameObject myPrefab0;
+        private static GameObject myPrefab0;
 
-        private GameObject myPrefab1;
+        private static GameObject myPrefab1;
+
+        private static GameObject effectPrefab;
+
+        private static GameObject dustEffectPrefab;
 
         public override void OnEnter()
         {
             base.OnEnter();
             this.duration = this.totalDuration / this.attackSpeedStat;
             this.chargeDuration = this.duration * 0.4f;
-            this.myPrefab0 = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
-            this.myPrefab0.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
-            this.myPrefab0.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
-            this.myPrefab0.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
-            this.myPrefab0.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
-            this.myPrefab0.GetComponent<ProjectileSimple>().velocity *= 1.5f;
-            this.myPrefab1 = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
-            this.myPrefab1.GetComponent<ProjectileController>().procCoefficient = 0.5f;
+            if (!myPrefab0)
+            {
+                myPrefab0 = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
+                myPrefab0.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
+                myPrefab0.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
+                myPrefab0.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
+                myPrefab0.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
+                myPrefab0.GetComponent<ProjectileSimple>().velocity *= 1.5f;
+                myPrefab1 = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
+                myPrefab1.GetComponent<ProjectileController>().procCoefficient = 0.5f;
+            }
             GameObject lunarNeedle = FireLunarNeedle.projectilePrefab;
 
             Util.PlayScaledSound(ChargeTwinShot.chargeSoundString, base.gameObject, 1.4f * this.attackSpeedStat);
@@ -384,7 +401,7 @@ namespace LunarChimera
                     fireProjectileInfo.useFuseOverride = false;
                     fireProjectileInfo.useSpeedOverride = false;
                     fireProjectileInfo.target = null;
-                    fireProjectileInfo.projectilePrefab = this.myPrefab0;
+                    fireProjectileInfo.projectilePrefab = myPrefab0;
                     FireProjectileInfo fireProjectileInfo2 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo3 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo4 = fireProjectileInfo;
@@ -409,10 +426,13 @@ namespace LunarChimera
                     EntityState.Destroy(this.chargeEffectLB);
                     EntityState.Destroy(this.chargeEffectRB);
                 }
-                GameObject effectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.effectPrefab, "Prefabs/Custom/minimuzzle", false);
-                GameObject dustEffectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.dustEffectPrefab, "Prefabs/Custom/minidust", false);
-                effectPrefab.transform.localScale = Vector3.one * 0.5f;
-                dustEffectPrefab.transform.localScale = Vector3.one * 0.5f;
+                if (!effectPrefab)
+                {
+                    effectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.effectPrefab, "Prefabs/Custom/minimuzzle", false);
+                    dustEffectPrefab = PrefabAPI.InstantiateClone(FireTwinShots.dustEffectPrefab, "Prefabs/Custom/minidust", false);
+                    effectPrefab.transform.localScale = Vector3.one * 0.5f;
+                    dustEffectPrefab.transform.localScale = Vector3.one * 0.5f;
+                }
                 EffectManager.SimpleMuzzleFlash(effectPrefab, base.gameObject, FireTwinShots.leftMuzzleTop, false);
                 EffectManager.SimpleMuzzleFlash(effectPrefab, base.gameObject, FireTwinShots.rightMuzzleTop, false);
                 EffectManager.SimpleMuzzleFlash(effectPrefab, base.gameObject, FireTwinShots.leftMuzzleBot, false);
@@ -503,7 +523,7 @@ namespace LunarChimera
                         fireProjectileInfo.target = target.gameObject;
                     }
 
-                    fireProjectileInfo.projectilePrefab = this.myPrefab1;
+                    fireProjectileInfo.projectilePrefab = myPrefab1;
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo);
                 }
                 Util.PlaySound(EntityStates.BrotherMonster.Weapon.FireLunarShards.fireSound, base.gameObject);

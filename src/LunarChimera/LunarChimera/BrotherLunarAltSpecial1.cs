@@ -26,8 +26,8 @@ namespace LunarChimera
         private bool hasFiredRT = false;
         private bool hasFiredLB = false;
         private bool hasFiredRB = false;
-        private GameObject myProjectile;
-        private GameObject myProjectile2;
+        private static GameObject myProjectile;
+        private static GameObject myProjectile2;
         private GameObject chargeEffectLT;
         private GameObject chargeEffectRT;
         private GameObject chargeEffectLB;
@@ -95,8 +95,12 @@ namespace LunarChimera
             characterGravityParameters.channeledAntiGravityGranterCount++;
             base.characterMotor.gravityParameters = characterGravityParameters;
 
-            myProjectile = PrefabAPI.InstantiateClone(SeekingBomb.projectilePrefab, "Prefabs/Custom/LunarWispBall");
-            myProjectile2 = PrefabAPI.InstantiateClone(WeaponSlam.pillarProjectilePrefab, "Prefabs/Custom/FirePillar");
+            if (!myProjectile)
+            {
+                myProjectile = PrefabAPI.InstantiateClone(SeekingBomb.projectilePrefab, "Prefabs/Custom/LunarWispBall");
+                myProjectile2 = PrefabAPI.InstantiateClone(WeaponSlam.pillarProjectilePrefab, "Prefabs/Custom/FirePillar");
+                myProjectile.GetComponent<SphereCollider>().radius *= .5f;
+            }
             myProjectile.GetComponent<ProjectileDamage>().damageType = debuffType | DamageType.BypassBlock;
             ProjectileImpactExplosion impactExplosion = myProjectile.GetComponent<ProjectileImpactExplosion>();
             impactExplosion.falloffModel = BlastAttack.FalloffModel.None;
@@ -105,7 +109,6 @@ namespace LunarChimera
             impactExplosion.childrenCount = 1;
             impactExplosion.childrenDamageCoefficient = dotDamage;
             impactExplosion.childrenProjectilePrefab = myProjectile2;
-            myProjectile.GetComponent<SphereCollider>().radius *= .5f;
             myProjectile.GetComponent<ProjectileSteerTowardTarget>().rotationSpeed = 0f;
             myProjectile.GetComponent<ProjectileSimple>().velocity = 90f;
             myProjectile.GetComponent<ProjectileSimple>().enableVelocityOverLifetime = true;
@@ -167,7 +170,7 @@ namespace LunarChimera
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
-                    fireProjectileInfo.projectilePrefab = this.myProjectile;
+                    fireProjectileInfo.projectilePrefab = myProjectile;
                     fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;
@@ -193,7 +196,7 @@ namespace LunarChimera
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
-                    fireProjectileInfo.projectilePrefab = this.myProjectile;
+                    fireProjectileInfo.projectilePrefab = myProjectile;
                     fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;
@@ -219,7 +222,7 @@ namespace LunarChimera
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
-                    fireProjectileInfo.projectilePrefab = this.myProjectile;
+                    fireProjectileInfo.projectilePrefab = myProjectile;
                     fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;
@@ -245,7 +248,7 @@ namespace LunarChimera
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
-                    fireProjectileInfo.projectilePrefab = this.myProjectile;
+                    fireProjectileInfo.projectilePrefab = myProjectile;
                     fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;

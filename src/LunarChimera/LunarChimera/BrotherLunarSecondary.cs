@@ -13,8 +13,11 @@ namespace LunarChimera
         {
             base.OnEnter();
             this.duration = this.totalDuration / this.attackSpeedStat;
-            this.smallSlam = PrefabAPI.InstantiateClone(FistSlam.slamImpactEffect, "Prefabs/Custom/SmallSlam");
-            this.smallSlam.transform.localScale *= 0.25f;
+            if (!smallSlam)
+            {
+                smallSlam = PrefabAPI.InstantiateClone(FistSlam.slamImpactEffect, "Prefabs/Custom/SmallSlam");
+                smallSlam.transform.localScale *= 0.25f;
+            }
             if (this.debuffID == 0)
             {
                 this.debuffType = DamageType.Generic;
@@ -72,7 +75,7 @@ namespace LunarChimera
                 this.hasLanded = true;
                 this.characterMotor.velocity = Vector3.zero;
                 this.characterMotor.walkSpeedPenaltyCoefficient = 0f;
-                EffectManager.SimpleEffect(this.smallSlam, base.characterBody.footPosition, Quaternion.identity, false);
+                EffectManager.SimpleEffect(smallSlam, base.characterBody.footPosition, Quaternion.identity, false);
                 Util.PlaySound(ExitSkyLeap.soundString, base.gameObject);
                 if (base.isAuthority)
                 {
@@ -138,6 +141,6 @@ namespace LunarChimera
 
         private DamageType debuffType;
 
-        private GameObject smallSlam;
+        private static GameObject smallSlam;
     }
 }

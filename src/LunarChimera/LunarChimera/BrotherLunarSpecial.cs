@@ -18,7 +18,7 @@ namespace LunarChimera
         private bool hasLanded = false;
         private float adjustedDuration = 0;
         private float postLandDuration = 1f;
-        private GameObject myProjectile;
+        private static GameObject myProjectile;
 
         public override void OnEnter()
         {
@@ -26,9 +26,12 @@ namespace LunarChimera
 
             duration = totalDuration / attackSpeedStat;
 
-            myProjectile = PrefabAPI.InstantiateClone(WeaponSlam.waveProjectilePrefab, "Prefabs/Custom/MoonWave");
-            myProjectile.GetComponent<ProjectileDamage>().damageType = DamageType.Freeze2s | DamageType.Stun1s | DamageType.BypassBlock;
-            myProjectile.GetComponent<ProjectileCharacterController>().lifetime = 1.5f;
+            if (!myProjectile)
+            {
+                myProjectile = PrefabAPI.InstantiateClone(WeaponSlam.waveProjectilePrefab, "Prefabs/Custom/MoonWave");
+                myProjectile.GetComponent<ProjectileDamage>().damageType = DamageType.Freeze2s | DamageType.Stun1s | DamageType.BypassBlock;
+                myProjectile.GetComponent<ProjectileCharacterController>().lifetime = 1.5f;
+            }
         }
 
         public override void FixedUpdate()

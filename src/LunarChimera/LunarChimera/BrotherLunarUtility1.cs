@@ -15,6 +15,8 @@ namespace LunarChimera
 
         public float speedCoefficient = 6.5f;
 
+        private static GameObject myDash;
+
 		public override void OnEnter()
 		{
 			base.OnEnter();
@@ -23,8 +25,11 @@ namespace LunarChimera
 			EffectData effectData = new EffectData();
 			effectData.rotation = Util.QuaternionSafeLookRotation(this.slipVector);
 			effectData.origin = base.gameObject.GetComponent<CharacterBody>().corePosition;
-			GameObject myDash = PrefabAPI.InstantiateClone(BaseSlideState.slideEffectPrefab, "Prefabs/Custom/SmallBrotherDash");
-			myDash.transform.localScale = Vector3.one * 0.3f;
+			if (!myDash)
+			{
+				myDash = PrefabAPI.InstantiateClone(BaseSlideState.slideEffectPrefab, "Prefabs/Custom/SmallBrotherDash");
+				myDash.transform.localScale = Vector3.one * 0.3f;
+			}
             EffectManager.SpawnEffect(myDash, effectData, false);
 			base.PlayCrossfade("Body", "Run", 0.05f);
 			Util.PlaySound(BaseSlideState.soundString, base.gameObject);
