@@ -27,7 +27,7 @@ namespace LunarChimera
         private bool hasFiredLB = false;
         private bool hasFiredRB = false;
         private static GameObject myProjectile;
-        private static GameObject myProjectile2;
+        private static GameObject myPillar;
         private GameObject chargeEffectLT;
         private GameObject chargeEffectRT;
         private GameObject chargeEffectLB;
@@ -98,7 +98,7 @@ namespace LunarChimera
             if (!myProjectile)
             {
                 myProjectile = PrefabAPI.InstantiateClone(SeekingBomb.projectilePrefab, "Prefabs/Custom/LunarWispBall");
-                myProjectile2 = PrefabAPI.InstantiateClone(WeaponSlam.pillarProjectilePrefab, "Prefabs/Custom/FirePillar");
+                myPillar = PrefabAPI.InstantiateClone(WeaponSlam.pillarProjectilePrefab, "Prefabs/Custom/FirePillar");
                 myProjectile.GetComponent<SphereCollider>().radius *= .5f;
             }
             myProjectile.GetComponent<ProjectileDamage>().damageType = debuffType | DamageType.BypassBlock;
@@ -108,15 +108,15 @@ namespace LunarChimera
             impactExplosion.fireChildren = true;
             impactExplosion.childrenCount = 1;
             impactExplosion.childrenDamageCoefficient = dotDamage;
-            impactExplosion.childrenProjectilePrefab = myProjectile2;
+            impactExplosion.childrenProjectilePrefab = myPillar;
             myProjectile.GetComponent<ProjectileSteerTowardTarget>().rotationSpeed = 0f;
             myProjectile.GetComponent<ProjectileSimple>().velocity = 90f;
             myProjectile.GetComponent<ProjectileSimple>().enableVelocityOverLifetime = true;
             myProjectile.GetComponent<ProjectileSimple>().velocityOverLifetime = AnimationCurve.Linear(0f, 1f, .5f, .1f);
-            myProjectile2.GetComponent<ProjectileDamage>().damageType = debuffType | DamageType.NonLethal;
-            myProjectile2.GetComponent<AlignToNormal>().maxDistance = 1000f;
-            myProjectile2.GetComponent<ProjectileDotZone>().lifetime = 10f;
-            myProjectile2.GetComponent<ProjectileDotZone>().forceVector = Vector3.zero;
+            myPillar.GetComponent<ProjectileDamage>().damageType = debuffType | DamageType.NonLethal;
+            myPillar.GetComponent<AlignToNormal>().maxDistance = 1000f;
+            myPillar.GetComponent<ProjectileDotZone>().lifetime = 10f;
+            myPillar.GetComponent<ProjectileDotZone>().forceVector = Vector3.zero;
 
             Util.PlaySound(this.sfxLocator.barkSound, base.gameObject);
             Util.PlayScaledSound(SeekingBomb.spinUpSoundString, base.gameObject, 1f * this.attackSpeedStat);
@@ -165,13 +165,13 @@ namespace LunarChimera
                 Util.PlayScaledSound(SeekingBomb.spinDownSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 Util.PlayScaledSound(SeekingBomb.fireBombSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 ChildLocator component = base.GetModelTransform().GetComponent<ChildLocator>();
-                GameObject gameObject = component.FindChild("MuzzleLT").gameObject;
+                GameObject muzzle = component.FindChild("MuzzleLT").gameObject;
                 var isCrit = RollCrit();
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
                     fireProjectileInfo.projectilePrefab = myProjectile;
-                    fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
+                    fireProjectileInfo.position = muzzle.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;
                     fireProjectileInfo.damage = this.damageStat * this.baseDamage;
@@ -191,13 +191,13 @@ namespace LunarChimera
                 Util.PlayScaledSound(SeekingBomb.spinDownSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 Util.PlayScaledSound(SeekingBomb.fireBombSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 ChildLocator component = base.GetModelTransform().GetComponent<ChildLocator>();
-                GameObject gameObject = component.FindChild("MuzzleRT").gameObject;
+                GameObject muzzle = component.FindChild("MuzzleRT").gameObject;
                 var isCrit = RollCrit();
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
                     fireProjectileInfo.projectilePrefab = myProjectile;
-                    fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
+                    fireProjectileInfo.position = muzzle.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;
                     fireProjectileInfo.damage = this.damageStat * this.baseDamage;
@@ -217,13 +217,13 @@ namespace LunarChimera
                 Util.PlayScaledSound(SeekingBomb.spinDownSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 Util.PlayScaledSound(SeekingBomb.fireBombSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 ChildLocator component = base.GetModelTransform().GetComponent<ChildLocator>();
-                GameObject gameObject = component.FindChild("MuzzleLB").gameObject;
+                GameObject muzzle = component.FindChild("MuzzleLB").gameObject;
                 var isCrit = RollCrit();
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
                     fireProjectileInfo.projectilePrefab = myProjectile;
-                    fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
+                    fireProjectileInfo.position = muzzle.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;
                     fireProjectileInfo.damage = this.damageStat * this.baseDamage;
@@ -243,13 +243,13 @@ namespace LunarChimera
                 Util.PlayScaledSound(SeekingBomb.spinDownSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 Util.PlayScaledSound(SeekingBomb.fireBombSoundString, base.gameObject, 1f * this.attackSpeedStat);
                 ChildLocator component = base.GetModelTransform().GetComponent<ChildLocator>();
-                GameObject gameObject = component.FindChild("MuzzleRB").gameObject;
+                GameObject muzzle = component.FindChild("MuzzleRB").gameObject;
                 var isCrit = RollCrit();
                 if (base.isAuthority)
                 {
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
                     fireProjectileInfo.projectilePrefab = myProjectile;
-                    fireProjectileInfo.position = gameObject.transform.position + base.GetAimRay().direction * 4f;
+                    fireProjectileInfo.position = muzzle.transform.position + base.GetAimRay().direction * 4f;
                     fireProjectileInfo.rotation = Quaternion.LookRotation(base.GetAimRay().direction);
                     fireProjectileInfo.owner = base.gameObject;
                     fireProjectileInfo.damage = this.damageStat * this.baseDamage;

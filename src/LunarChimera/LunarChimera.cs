@@ -176,7 +176,7 @@ namespace LunarChimera
 				new Color(1f, 1f, 1f),
 				new Color(0.25f, 0.3f, 0.4f)
 			};
-			string pixelPlacements = "7711177777777777217131711144477715271311444444771257713313345547177777111135654711177777771555774172777177777777417721772777777741171527721777774417725771527777444177177725777755541772777777776665417721777777666651771527717766665177725777276666517777777772";
+			string pixelPlacement1 = "7711177777777777217131711144477715271311444444771257713313345547177777111135654711177777771555774172777177777777417721772777777741171527721777774417725771527777444177177725777755541772777777776665417721777777666651771527717766665177725777276666517777777772";
 			string pixelPlacement2 = "1020220177777777102027201777777700200271011777770071017710011777007100277100011710020017771000011001100117711004100020000177715610401100005377741464010004644377566654134566665474640045666654307742003134464004777104547735735577735555537777747777745477777777";
 			string pixelPlacement3 = "7777777777777777777777555566777777744444465566777443344556555567733445556455555774455444654555577544444465555557444334456555555733344456555555573444555655555577445544465555557733334555555455773345545555554477444444455555457733333334445557773333344553377777";
 			string pixelPlacement4 = "1112232262210000011123522656107700052245246513770050122644644137006031364556543710065334555555471077773465566551417775745566665163177754556666514443777745566517655437733455537756554777713317775665517777777777666653777777777766665377777777775665317777777777";
@@ -209,20 +209,20 @@ namespace LunarChimera
             myTexture7.wrapMode = TextureWrapMode.Clamp;
             int myX = 0;
 			int myY = 0;
-			int myString = 0;
+			int myPixel = 0;
 			while (myY < 16)
 			{
 				myX = 0;
 				while (myX < 16)
 				{
-					myTexture1.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacements.Substring(myString, 1))]);
-					myTexture2.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement2.Substring(myString, 1))]);
-					myTexture3.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement3.Substring(myString, 1))]);
-					myTexture4.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement4.Substring(myString, 1))]);
-					myTexture5.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement5.Substring(myString, 1))]);
-					myTexture6.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement6.Substring(myString, 1))]);
-					myTexture7.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement7.Substring(myString, 1))]);
-					myString += 1;
+					myTexture1.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement1.Substring(myPixel, 1))]);
+					myTexture2.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement2.Substring(myPixel, 1))]);
+					myTexture3.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement3.Substring(myPixel, 1))]);
+					myTexture4.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement4.Substring(myPixel, 1))]);
+					myTexture5.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement5.Substring(myPixel, 1))]);
+					myTexture6.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement6.Substring(myPixel, 1))]);
+					myTexture7.SetPixel(myX, myY, colorPalette[int.Parse(pixelPlacement7.Substring(myPixel, 1))]);
+					myPixel += 1;
 					myX += 1;
 				}
 				myY += 1;
@@ -236,13 +236,13 @@ namespace LunarChimera
 			myTexture7.Apply();
 			#endregion
 
-			Sprite secondarySprite = Sprite.Create(myTexture1, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
-			Sprite secondarySprite2 = Sprite.Create(myTexture2, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
-			Sprite secondarySprite3 = Sprite.Create(myTexture3, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
-			Sprite secondarySprite4 = Sprite.Create(myTexture4, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
-			Sprite secondarySprite5 = Sprite.Create(myTexture5, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
-			Sprite secondarySprite6 = Sprite.Create(myTexture6, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
-			Sprite secondarySprite7 = Sprite.Create(myTexture7, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
+			Sprite iconSprite1 = Sprite.Create(myTexture1, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
+			Sprite iconSprite2 = Sprite.Create(myTexture2, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
+			Sprite iconSprite3 = Sprite.Create(myTexture3, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
+			Sprite iconSprite4 = Sprite.Create(myTexture4, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
+			Sprite iconSprite5 = Sprite.Create(myTexture5, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
+			Sprite iconSprite6 = Sprite.Create(myTexture6, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
+			Sprite iconSprite7 = Sprite.Create(myTexture7, new Rect(0f, 16f, 16f, -16f), new Vector2(8.0f, 8.0f), 16.0f);
 			#endregion
 			#region Primary
 			LoadoutAPI.AddSkill(typeof(LunarSprintPrimary));
@@ -267,9 +267,9 @@ namespace LunarChimera
 			lunarPrimarySprint.skillDescriptionToken = "Default: Fire swaying soul rockets for <style=cIsDamage>4x250% damage</style> and have <style=cIsUtility>high knockback</style>.\r\nSprinting: Fire a barrage of 12 tracking shards that deal <style=cIsDamage>12x75% damage</style>.";
 			lunarPrimarySprint.skillName = "LUNAR_SPRINT_PRIMARY";
 			lunarPrimarySprint.skillNameToken = "Lunar Artillery (Mobile)";
-			lunarPrimarySprint.icon = secondarySprite;
+			lunarPrimarySprint.icon = iconSprite1;
 			#endregion
-			#region Secondary Altfire
+			#region Primary Alt
 			LoadoutAPI.AddSkill(typeof(LunarChargePrimary));
 			SkillDef lunarChargePrimary = ScriptableObject.CreateInstance<SkillDef>();
 			lunarChargePrimary.activationState = new SerializableEntityStateType(typeof(LunarChargePrimary));
@@ -292,7 +292,7 @@ namespace LunarChimera
 			lunarChargePrimary.skillDescriptionToken = "Charged: Fire swaying soul rockets for <style=cIsDamage>4x250% damage</style> and have <style=cIsUtility>high knockback</style>.\r\nUncharged: Fire a barrage of 12 tracking shards that deal <style=cIsDamage>12x75% damage</style>.";
 			lunarChargePrimary.skillName = "LUNAR_CHARGE_PRIMARY";
 			lunarChargePrimary.skillNameToken = "Lunar Artillery (Charge)";
-			lunarChargePrimary.icon = secondarySprite;
+			lunarChargePrimary.icon = iconSprite1;
 			#endregion
 			#region Secondary (Aerial)
 			LoadoutAPI.AddSkill(typeof(LunarSecondary));
@@ -317,7 +317,7 @@ namespace LunarChimera
 			lunarSecondary.skillDescriptionToken = "Leap into the air, and upon landing, crush any vermin beneath you for <style=cIsDamage>1200% damage</style>. <style=cIsUtility>Stuns</style> those who are hit by the impact.";
 			lunarSecondary.skillName = "LUNAR_SECONDARY";
 			lunarSecondary.skillNameToken = "Impact";
-			lunarSecondary.icon = secondarySprite3;
+			lunarSecondary.icon = iconSprite3;
 			#endregion
 			#region Utility
 			LoadoutAPI.AddSkill(typeof(LunarUtility));
@@ -341,7 +341,7 @@ namespace LunarChimera
 			lunarUtility.skillDescriptionToken = "Take advantage of your light frame and <style=cIsUtility>dash</style> in <style=cIsUtility>any direction</style>.";
 			lunarUtility.skillName = "LUNAR_UTILITY";
 			lunarUtility.skillNameToken = "Agility";
-			lunarUtility.icon = secondarySprite5;
+			lunarUtility.icon = iconSprite5;
 			#endregion
 			#region Special
 			LoadoutAPI.AddSkill(typeof(LunarSpecial));
@@ -365,7 +365,7 @@ namespace LunarChimera
 			lunarSpecial.skillDescriptionToken = "Leap into the air, and upon landing, crush any vermin beneath you for <style=cIsDamage>2800% damage</style>. Sends out shockwaves that <style=cIsUtility>weaken</style> and <style=cIsUtility>stun</style> anything in it's path.";
 			lunarSpecial.skillName = "LUNAR_SPECIAL";
 			lunarSpecial.skillNameToken = "Crush";
-			lunarSpecial.icon = secondarySprite7;
+			lunarSpecial.icon = iconSprite7;
 			#endregion
 			#region Special Alt
 			LoadoutAPI.AddSkill(typeof(LunarAltSpecial));
@@ -389,7 +389,7 @@ namespace LunarChimera
 			lunarSpecialAlt.skillDescriptionToken = "Hover in the air while charging 4 energy orbs that deal <style=cIsDamage>4x200% damage</style>. Creates a pillar of light upon impact that <style=cIsUtility>weakens</style> and <style=cIsUtility>slows</style>, each pillar dealing <style=cIsDamage>3x50% damage per second</style>.";
 			lunarSpecialAlt.skillName = "LUNAR_SECONDARY";
 			lunarSpecialAlt.skillNameToken = "Purifying Rain";
-			lunarSpecialAlt.icon = secondarySprite4;
+			lunarSpecialAlt.icon = iconSprite4;
 			#endregion
 			#region Final Steps, Loading Internals
 			LoadoutAPI.AddSkillDef(lunarPrimarySprint);

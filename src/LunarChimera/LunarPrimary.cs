@@ -37,9 +37,9 @@ namespace LunarChimera
         private GameObject chargeEffectRB;
         private HurtBox target;
 
-        private static GameObject myPrefab0;
+        private static GameObject soulRocketPrefab;
 
-        private static GameObject myPrefab1;
+        private static GameObject lunarShardPrefab;
 
         private static GameObject effectPrefab;
 
@@ -50,16 +50,16 @@ namespace LunarChimera
             base.OnEnter();
             this.duration = this.totalDuration / this.attackSpeedStat;
             this.chargeDuration = this.duration * 0.4f;
-            if (!myPrefab0)
+            if (!soulRocketPrefab)
             {
-                myPrefab0 = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
-                myPrefab0.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
-                myPrefab0.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
-                myPrefab0.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
-                myPrefab0.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
-                myPrefab0.GetComponent<ProjectileSimple>().velocity *= 1.5f;
-                myPrefab1 = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
-                myPrefab1.GetComponent<ProjectileController>().procCoefficient = 0.5f;
+                soulRocketPrefab = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
+                soulRocketPrefab.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
+                soulRocketPrefab.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
+                soulRocketPrefab.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
+                soulRocketPrefab.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
+                soulRocketPrefab.GetComponent<ProjectileSimple>().velocity *= 1.5f;
+                lunarShardPrefab = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
+                lunarShardPrefab.GetComponent<ProjectileController>().procCoefficient = 0.5f;
             }
             GameObject lunarNeedle = FireLunarNeedle.projectilePrefab;
 
@@ -127,7 +127,7 @@ namespace LunarChimera
                     fireProjectileInfo.useFuseOverride = false;
                     fireProjectileInfo.useSpeedOverride = false;
                     fireProjectileInfo.target = null;
-                    fireProjectileInfo.projectilePrefab = myPrefab0;
+                    fireProjectileInfo.projectilePrefab = soulRocketPrefab;
                     FireProjectileInfo fireProjectileInfo2 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo3 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo4 = fireProjectileInfo;
@@ -249,7 +249,7 @@ namespace LunarChimera
                         fireProjectileInfo.target = target.gameObject;
                     }
 
-                    fireProjectileInfo.projectilePrefab = myPrefab1;
+                    fireProjectileInfo.projectilePrefab = lunarShardPrefab;
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo);
                 }
                 Util.PlaySound(EntityStates.BrotherMonster.Weapon.FireLunarShards.fireSound, base.gameObject);
@@ -309,9 +309,9 @@ namespace LunarChimera
         private GameObject chargeEffectRB;
         private HurtBox target;
 
-        private static GameObject myPrefab0;
+        private static GameObject soulRocketPrefab;
 
-        private static GameObject myPrefab1;
+        private static GameObject lunarShardPrefab;
 
         private static GameObject effectPrefab;
 
@@ -322,16 +322,16 @@ namespace LunarChimera
             base.OnEnter();
             this.duration = this.totalDuration / this.attackSpeedStat;
             this.chargeDuration = this.duration * 0.4f;
-            if (!myPrefab0)
+            if (!soulRocketPrefab)
             {
-                myPrefab0 = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
-                myPrefab0.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
-                myPrefab0.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
-                myPrefab0.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
-                myPrefab0.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
-                myPrefab0.GetComponent<ProjectileSimple>().velocity *= 1.5f;
-                myPrefab1 = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
-                myPrefab1.GetComponent<ProjectileController>().procCoefficient = 0.5f;
+                soulRocketPrefab = PrefabAPI.InstantiateClone(FireTwinShots.projectilePrefab, "Assets/Custom/SoulRocketProjectile", true);
+                soulRocketPrefab.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
+                soulRocketPrefab.GetComponent<ProjectileImpactExplosion>().blastRadius *= 1.25f;
+                soulRocketPrefab.GetComponent<ProjectileSimple>().oscillateMagnitude = 12.5f;
+                soulRocketPrefab.GetComponent<ProjectileSimple>().oscillateSpeed = 10f;
+                soulRocketPrefab.GetComponent<ProjectileSimple>().velocity *= 1.5f;
+                lunarShardPrefab = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
+                lunarShardPrefab.GetComponent<ProjectileController>().procCoefficient = 0.5f;
             }
             GameObject lunarNeedle = FireLunarNeedle.projectilePrefab;
 
@@ -401,7 +401,7 @@ namespace LunarChimera
                     fireProjectileInfo.useFuseOverride = false;
                     fireProjectileInfo.useSpeedOverride = false;
                     fireProjectileInfo.target = null;
-                    fireProjectileInfo.projectilePrefab = myPrefab0;
+                    fireProjectileInfo.projectilePrefab = soulRocketPrefab;
                     FireProjectileInfo fireProjectileInfo2 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo3 = fireProjectileInfo;
                     FireProjectileInfo fireProjectileInfo4 = fireProjectileInfo;
@@ -523,7 +523,7 @@ namespace LunarChimera
                         fireProjectileInfo.target = target.gameObject;
                     }
 
-                    fireProjectileInfo.projectilePrefab = myPrefab1;
+                    fireProjectileInfo.projectilePrefab = lunarShardPrefab;
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo);
                 }
                 Util.PlaySound(EntityStates.BrotherMonster.Weapon.FireLunarShards.fireSound, base.gameObject);
