@@ -246,14 +246,6 @@ namespace EntityStates.LunarWisp
     }
 }
 
-namespace EntityStates.GlobalSkills.LunarNeedle
-{
-    public class FireLunarNeedle : BaseState
-    {
-        public static GameObject projectilePrefab = GameAssets.Prefab("LunarNeedleProjectile", typeof(ProjectileController));
-    }
-}
-
 namespace EntityStates.BrotherMonster
 {
     public class WeaponSlam : BaseState

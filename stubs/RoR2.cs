@@ -86,19 +86,9 @@ namespace RoR2
 
         public NameTransformPair[] transformPairs;
 
-        public int FindChildIndex(string childName)
-        {
-            return Array.FindIndex(this.transformPairs, pair => pair.name == childName);
-        }
-
-        public Transform FindChild(int childIndex)
-        {
-            return this.transformPairs[childIndex].transform;
-        }
-
         public Transform FindChild(string childName)
         {
-            return this.FindChild(this.FindChildIndex(childName));
+            return Array.Find(this.transformPairs, pair => pair.name == childName).transform;
         }
     }
 

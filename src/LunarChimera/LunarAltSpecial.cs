@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using EntityStates;
 using EntityStates.LunarWisp;
 using R2API;
@@ -158,7 +157,7 @@ namespace LunarChimera
             if (fixedAge > startDuration + chargeDurationLT && !hasFiredLT)
             {
                 hasFiredLT = true;
-                if ((bool)chargeEffectLT)
+                if (chargeEffectLT)
                 {
                     EntityState.Destroy(chargeEffectLT);
                 }
@@ -184,7 +183,7 @@ namespace LunarChimera
             if (fixedAge > startDuration + chargeDurationRT && !hasFiredRT)
             {
                 hasFiredRT = true;
-                if ((bool)chargeEffectRT)
+                if (chargeEffectRT)
                 {
                     EntityState.Destroy(chargeEffectRT);
                 }
@@ -210,7 +209,7 @@ namespace LunarChimera
             if (fixedAge > startDuration + chargeDurationLB && !hasFiredLB)
             {
                 hasFiredLB = true;
-                if ((bool)chargeEffectLB)
+                if (chargeEffectLB)
                 {
                     EntityState.Destroy(chargeEffectLB);
                 }
@@ -236,7 +235,7 @@ namespace LunarChimera
             if (fixedAge > startDuration + chargeDurationRB && !hasFiredRB)
             {
                 hasFiredRB = true;
-                if ((bool)chargeEffectRB)
+                if (chargeEffectRB)
                 {
                     EntityState.Destroy(chargeEffectRB);
                 }
@@ -270,19 +269,19 @@ namespace LunarChimera
             CharacterGravityParameters characterGravityParameters = base.characterMotor.gravityParameters;
             characterGravityParameters.channeledAntiGravityGranterCount--;
             base.characterMotor.gravityParameters = characterGravityParameters;
-            if ((bool)chargeEffectLT)
+            if (chargeEffectLT)
             {
                 EntityState.Destroy(chargeEffectLT);
             }
-            if ((bool)chargeEffectRT)
+            if (chargeEffectRT)
             {
                 EntityState.Destroy(chargeEffectRT);
             }
-            if ((bool)chargeEffectLB)
+            if (chargeEffectLB)
             {
                 EntityState.Destroy(chargeEffectLB);
             }
-            if ((bool)chargeEffectRB)
+            if (chargeEffectRB)
             {
                 EntityState.Destroy(chargeEffectRB);
             }

@@ -149,7 +149,7 @@ namespace LunarChimera
 			cbCharacter.crosshairPrefab = Resources.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().crosshairPrefab;
 			cbCharacter.crosshairPrefab.GetComponent<RoR2.UI.LoaderHookCrosshairController>().range = 0.0f;
 			//Pod
-			cbCharacter.preferredPodPrefab = (Resources.Load<GameObject>("Prefabs/CharacterBodies/ToolbotBody").GetComponent<CharacterBody>().preferredPodPrefab);
+			cbCharacter.preferredPodPrefab = Resources.Load<GameObject>("Prefabs/CharacterBodies/ToolbotBody").GetComponent<CharacterBody>().preferredPodPrefab;
 			#endregion
 			#region Survivor
 			SurvivorDef chimeraSurvivorDef = new SurvivorDef

@@ -9,7 +9,6 @@ using RoR2.Skills;
 using EntityStates.LunarGolem;
 using EntityStates;
 using UnityEngine.Networking;
-using EntityStates.GlobalSkills.LunarNeedle;
 using BepInEx.Configuration;
 
 namespace LunarChimera
@@ -61,7 +60,6 @@ namespace LunarChimera
                 lunarShardPrefab = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
                 lunarShardPrefab.GetComponent<ProjectileController>().procCoefficient = 0.5f;
             }
-            GameObject lunarNeedle = FireLunarNeedle.projectilePrefab;
 
             if (this.characterBody.isSprinting)
             {
@@ -106,19 +104,14 @@ namespace LunarChimera
                 {
                     Ray aimRay = base.GetAimRay();
                     ChildLocator component = base.modelLocator.modelTransform.GetComponent<ChildLocator>();
-                    int num = component.FindChildIndex(FireTwinShots.leftMuzzleTop);
-                    int num2 = component.FindChildIndex(FireTwinShots.rightMuzzleTop);
-                    int num3 = component.FindChildIndex(FireTwinShots.leftMuzzleBot);
-                    int num4 = component.FindChildIndex(FireTwinShots.rightMuzzleBot);
-                    Transform transform = component.FindChild(num);
-                    Transform transform2 = component.FindChild(num2);
-                    Transform transform3 = component.FindChild(num3);
-                    Transform transform4 = component.FindChild(num4);
+                    Transform transform = component.FindChild(FireTwinShots.leftMuzzleTop);
+                    Transform transform2 = component.FindChild(FireTwinShots.rightMuzzleTop);
+                    Transform transform3 = component.FindChild(FireTwinShots.leftMuzzleBot);
+                    Transform transform4 = component.FindChild(FireTwinShots.rightMuzzleBot);
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
                     fireProjectileInfo.position = base.characterBody.corePosition;
                     fireProjectileInfo.rotation = Util.QuaternionSafeLookRotation(aimRay.direction);
-                    bool crit = base.characterBody.RollCrit();
-                    fireProjectileInfo.crit = crit;
+                    fireProjectileInfo.crit = base.characterBody.RollCrit();
                     fireProjectileInfo.damage = base.characterBody.damage * FireTwinShots.damageCoefficient * heavyDamage;
                     fireProjectileInfo.damageColorIndex = DamageColorIndex.Default;
                     fireProjectileInfo.owner = base.gameObject;
@@ -142,8 +135,7 @@ namespace LunarChimera
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo3);
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo4);
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo5);
-                    float recoilAmplitude = 1f;
-                    base.AddRecoil(-0.4f * recoilAmplitude, -0.8f * recoilAmplitude, -0.3f * recoilAmplitude, 0.3f * recoilAmplitude);
+                    base.AddRecoil(-0.4f, -0.8f, -0.3f, 0.3f);
                 }
                 if (this.chargeEffectLT && this.chargeEffectRT && this.chargeEffectLB && this.chargeEffectRB)
                 {
@@ -257,7 +249,7 @@ namespace LunarChimera
                 this.needleTimer += 0.1f / this.attackSpeedStat;
                 this.needleCounter--;
             }
-            this.needleTimer -= 0.016666668f;
+            this.needleTimer -= Time.fixedDeltaTime;
 
             if (base.isAuthority && base.fixedAge >= this.duration)
             {
@@ -333,7 +325,6 @@ namespace LunarChimera
                 lunarShardPrefab = PrefabAPI.InstantiateClone(EntityStates.BrotherMonster.Weapon.FireLunarShards.projectilePrefab, "Assets/Custom/LunarShardProjectile", true);
                 lunarShardPrefab.GetComponent<ProjectileController>().procCoefficient = 0.5f;
             }
-            GameObject lunarNeedle = FireLunarNeedle.projectilePrefab;
 
             Util.PlayScaledSound(ChargeTwinShot.chargeSoundString, base.gameObject, 1.4f * this.attackSpeedStat);
             ChildLocator component = base.GetModelTransform().GetComponent<ChildLocator>();
@@ -380,19 +371,14 @@ namespace LunarChimera
                 {
                     Ray aimRay = base.GetAimRay();
                     ChildLocator component = base.modelLocator.modelTransform.GetComponent<ChildLocator>();
-                    int num = component.FindChildIndex(FireTwinShots.leftMuzzleTop);
-                    int num2 = component.FindChildIndex(FireTwinShots.rightMuzzleTop);
-                    int num3 = component.FindChildIndex(FireTwinShots.leftMuzzleBot);
-                    int num4 = component.FindChildIndex(FireTwinShots.rightMuzzleBot);
-                    Transform transform = component.FindChild(num);
-                    Transform transform2 = component.FindChild(num2);
-                    Transform transform3 = component.FindChild(num3);
-                    Transform transform4 = component.FindChild(num4);
+                    Transform transform = component.FindChild(FireTwinShots.leftMuzzleTop);
+                    Transform transform2 = component.FindChild(FireTwinShots.rightMuzzleTop);
+                    Transform transform3 = component.FindChild(FireTwinShots.leftMuzzleBot);
+                    Transform transform4 = component.FindChild(FireTwinShots.rightMuzzleBot);
                     FireProjectileInfo fireProjectileInfo = default(FireProjectileInfo);
                     fireProjectileInfo.position = base.characterBody.corePosition;
                     fireProjectileInfo.rotation = Util.QuaternionSafeLookRotation(aimRay.direction);
-                    bool crit = base.characterBody.RollCrit();
-                    fireProjectileInfo.crit = crit;
+                    fireProjectileInfo.crit = base.characterBody.RollCrit();
                     fireProjectileInfo.damage = base.characterBody.damage * FireTwinShots.damageCoefficient * heavyDamage;
                     fireProjectileInfo.damageColorIndex = DamageColorIndex.Default;
                     fireProjectileInfo.owner = base.gameObject;
@@ -416,8 +402,7 @@ namespace LunarChimera
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo3);
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo4);
                     ProjectileManager.instance.FireProjectile(fireProjectileInfo5);
-                    float recoilAmplitude = 1f;
-                    base.AddRecoil(-0.4f * recoilAmplitude, -0.8f * recoilAmplitude, -0.3f * recoilAmplitude, 0.3f * recoilAmplitude);
+                    base.AddRecoil(-0.4f, -0.8f, -0.3f, 0.3f);
                 }
                 if (this.chargeEffectLT && this.chargeEffectRT && this.chargeEffectLB && this.chargeEffectRB)
                 {
@@ -533,7 +518,7 @@ namespace LunarChimera
             }
             if(this.attackType == 1)
             {
-                this.needleTimer -= 0.016666668f;
+                this.needleTimer -= Time.fixedDeltaTime;
             }
 
             if (base.isAuthority && base.fixedAge >= this.duration)
